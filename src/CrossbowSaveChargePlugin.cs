@@ -55,13 +55,15 @@ namespace CrossbowSaveCharge {
                 int itemId = item.GetHashCode();
                 if (SavedLoadedItems.Contains(itemId)) {
                     // This turns off the reload requirement on the weapon's shared attack data. A
-                    // successful attack turns it back on.
+                    // successful attack, or equipping an unsaved weapon of that type, turns it back on.
                     item.m_shared.m_attack.m_requiresReload = false;
 
                     Animator anim = CharacterAnimatorRef(player);
                     if (anim != null) {
                         anim.SetBool("reload", true);
                     }
+                } else {
+                    item.m_shared.m_attack.m_requiresReload = true;
                 }
             }
         }
@@ -115,10 +117,8 @@ namespace CrossbowSaveCharge {
             if (item == null || item.m_shared == null) return false;
 
             Skills.SkillType skillType = item.m_shared.m_skillType;
-            // Bows and elemental magic weapons match by skill alone, before any name check.
-            if (skillType == Skills.SkillType.Crossbows ||
-                skillType == Skills.SkillType.ElementalMagic ||
-                skillType == Skills.SkillType.Bows) {
+            // Crossbows match by skill alone, before any name check.
+            if (skillType == Skills.SkillType.Crossbows) {
                 return true;
             }
 

@@ -65,7 +65,6 @@ public class Skills {
     public enum SkillType {
         Swords,
         Bows,
-        ElementalMagic,
         Crossbows
     }
 }

@@ -56,6 +56,9 @@ namespace CrossbowSaveCharge.Tests {
             Assert.True(KeptAfterSwitch(player, crossbow, true));
             Assert.False(crossbow.m_shared.m_attack.m_requiresReload);
             Assert.True(player.m_animator.GetBool("reload"));
+            // Another crossbow of the same type shares the attack data and is not loaded.
+            player.EquipItem(new ItemDrop.ItemData { m_shared = crossbow.m_shared });
+            Assert.False(player.StartAttack(null, false));
         }
 
         [Fact]
@@ -68,9 +71,7 @@ namespace CrossbowSaveCharge.Tests {
 
         [Fact]
         public void LogoutForgetsSavedCharges() {
-            player.EquipItem(crossbow);
-            player.m_weaponLoaded = true;
-            player.CustomFixedUpdate(0.02f);
+            KeptAfterSwitch(player, crossbow, true);
             Game.Logout();
             Assert.False(KeptAfterSwitch(player, crossbow, false));
             Assert.True(crossbow.m_shared.m_attack.m_requiresReload);
@@ -85,7 +86,8 @@ namespace CrossbowSaveCharge.Tests {
 
         [Fact]
         public void IsCrossbowOrGrappleBySkillThenPrefabThenName() {
-            Assert.True(CrossbowSaveChargePlugin.IsCrossbowOrGrapple(Item("Bow", Bows)));
+            Assert.True(CrossbowSaveChargePlugin.IsCrossbowOrGrapple(Item("Thing", Crossbows)));
+            Assert.False(CrossbowSaveChargePlugin.IsCrossbowOrGrapple(Item("Bow", Bows)));
             Assert.True(CrossbowSaveChargePlugin.IsCrossbowOrGrapple(Item("Thing", Swords, "Grapple")));
             Assert.True(CrossbowSaveChargePlugin.IsCrossbowOrGrapple(Item("$item_Arbalest", Swords)));
             Assert.False(CrossbowSaveChargePlugin.IsCrossbowOrGrapple(Item("Sword", Swords, "SwordIron")));
